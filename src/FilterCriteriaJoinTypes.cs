@@ -1,0 +1,11 @@
+namespace DBRestore
+{
+    /// <summary>
+    /// How filter conditions are combined.
+    /// </summary>
+    public enum FilterCriteriaJoinTypes
+    {
+        AND,
+        OR
+    }
+}
