@@ -34,17 +34,20 @@ namespace DBRestore
         }
 
         /// <summary>
-        /// criteria must not be null, since Trim is called on it. A blank criteria is not stored.
+        /// criteria must not be null, since Trim is called on it. A blank criteria is not stored,
+        /// nor is its join word.
         /// </summary>
         public void Add(FilterCriteriaJoinTypes joinAs, string criteria)
         {
             if (criteria.Trim().Length > 0)
+            {
                 _filters.Add(criteria);
 
-            if (joinAs == FilterCriteriaJoinTypes.AND)
-                _joinType.Add(@"AND");
-            else
-                _joinType.Add(@"OR");
+                if (joinAs == FilterCriteriaJoinTypes.AND)
+                    _joinType.Add(@"AND");
+                else
+                    _joinType.Add(@"OR");
+            }
         }
 
         /// <summary>

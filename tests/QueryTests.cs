@@ -63,6 +63,12 @@ namespace DBRestore.Tests
 
             criteria.Clear();
             Assert.Equal("", criteria.ToString());
+
+            // A blank condition keeps no join word, so the later ones keep theirs.
+            criteria = new FilterCriteria(" ");
+            criteria.Add("A=1");
+            criteria.Add(FilterCriteriaJoinTypes.OR, "B=2");
+            Assert.Equal(" A=1 OR B=2", criteria.ToString());
         }
     }
 }
