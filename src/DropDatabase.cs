@@ -39,7 +39,10 @@ namespace DBRestore
             }
             // Existence is checked before asking for confirmation, so the warning is only shown
             // for a name that was found.
-            if (this.IsDatabaseExists() == false)
+            bool? exists = this.IsDatabaseExists();
+            if (exists == null)
+                return;
+            if (exists == false)
             {
                 Program.ShowMessage(string.Format("Specified database '{0}' does not exist.", txtDropDB.Text), MessageBoxIcon.Exclamation);
                 return;
@@ -79,9 +82,10 @@ namespace DBRestore
 
         /// <summary>
         /// Looks up the trimmed name in sys.databases as a parameter. Any SqlException, including
-        /// failure to connect, yields false, so the caller reports the database as not existing.
+        /// failure to connect, is shown and yields null, so the caller stops without calling the
+        /// database missing.
         /// </summary>
-        private bool IsDatabaseExists()
+        private bool? IsDatabaseExists()
         {
             DataSet myDataSet = null;
             bool result = false;
@@ -103,9 +107,10 @@ namespace DBRestore
                     }
                     return result;
                 }
-                catch (SqlException)
+                catch (SqlException ex)
                 {
-                    return false;
+                    Program.ShowMessage(string.Format("Error while attempting to drop database.\n\nError:\n{0}", ex.Message), MessageBoxIcon.Error);
+                    return null;
                 }
                 finally
                 {
