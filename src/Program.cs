@@ -19,7 +19,7 @@ namespace DBRestore
         private static string userMode;
 
         /// <summary>
-        /// The main entry point for the application..
+        /// The main entry point for the application.
         /// </summary>
         [STAThread]
         static void Main()
@@ -35,8 +35,6 @@ namespace DBRestore
             Application.SetCompatibleTextRenderingDefault(false);           
             Application.Run(new frmRestoreBackup());
         }
-        #region UTILITY METHODS
-
         #region UTILITY METHODS
         public static void ShowMessage(string message, MessageBoxIcon icon)
         {
@@ -55,7 +53,6 @@ namespace DBRestore
             return null;
 
         }
-        #endregion
         #endregion
     }
 }
