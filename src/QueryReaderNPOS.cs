@@ -166,10 +166,8 @@ namespace DBRestore
         {
 
             string SQL = string.Empty;
-            string __where = string.Empty;
-            string __orderBy = string.Empty;
-            string tempWhere = string.Empty;
-            string tempOrderBy = string.Empty;
+            string whereClause = string.Empty;
+            string orderByClause = string.Empty;
 
             if (columnsToFetch == null)
                 columnsToFetch = new ColumnList(String.Empty);
@@ -210,22 +208,22 @@ namespace DBRestore
                 criteria = new FilterCriteria(string.Empty);
 
             if (string.IsNullOrEmpty(criteria.ToString()))
-                __where = string.Empty;
+                whereClause = string.Empty;
             else
-                __where = criteria.ToString();
+                whereClause = criteria.ToString();
 
             // A null sort order leaves the ORDER BY empty.
             if (sortOrder == null)
                 sortOrder = new SortOrder(String.Empty);
             else if (string.IsNullOrEmpty(sortOrder.ToString()))
-                __orderBy = string.Empty;
+                orderByClause = string.Empty;
             else
-                __orderBy = sortOrder.ToString();
+                orderByClause = sortOrder.ToString();
 
-            if (!string.IsNullOrEmpty(__where))
-                SQL = SQL + " WHERE " + __where;
-            if (!string.IsNullOrEmpty(__orderBy))
-                SQL = SQL + " ORDER BY " + __orderBy;
+            if (!string.IsNullOrEmpty(whereClause))
+                SQL = SQL + " WHERE " + whereClause;
+            if (!string.IsNullOrEmpty(orderByClause))
+                SQL = SQL + " ORDER BY " + orderByClause;
 
             return SQL;
         }
