@@ -19,13 +19,13 @@ namespace DBRestore
             }
             else if (targetColumn.DataType == typeof(int))
             {
-                if (value) return Int32.Parse("1");
-                else return Int32.Parse("0");
+                if (value) return 1;
+                else return 0;
             }
             else if (targetColumn.DataType == typeof(decimal))
             {
-                if (value) return Decimal.Parse("1");
-                else return Decimal.Parse("0");
+                if (value) return 1m;
+                else return 0m;
             }
             else if (targetColumn.DataType == typeof(string))
             {
@@ -49,13 +49,13 @@ namespace DBRestore
             }
             else if (targetType == DbType.Int32)
             {
-                if (value) return Int32.Parse("1");
-                else return Int32.Parse("0");
+                if (value) return 1;
+                else return 0;
             }
             else if (targetType == DbType.Decimal)
             {
-                if (value) return Decimal.Parse("1");
-                else return Decimal.Parse("0");
+                if (value) return 1m;
+                else return 0m;
             }
             else if (targetType == DbType.String)
             {
