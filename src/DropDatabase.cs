@@ -64,7 +64,7 @@ namespace DBRestore
                     string sql = "DROP DATABASE [" + txtDropDB.Text.Trim().Replace("]", "]]") + "]";
                     SqlCommand cmd = new SqlCommand(sql, conn);
                     cmd.ExecuteNonQuery();
-                    Program.ShowMessage(string.Format(@"Database dropped successfully."), MessageBoxIcon.Asterisk);
+                    Program.ShowMessage("Database dropped successfully.", MessageBoxIcon.Asterisk);
                     // The form closes only after a successful drop; on error it stays open with
                     // the typed name.
                     this.Close();
