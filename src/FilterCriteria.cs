@@ -66,9 +66,7 @@ namespace DBRestore
 
         public void Clear()
         {
-            _filters = null;
             _filters = new List<string>();
-            _joinType = null;
             _joinType = new List<string>();
         }
 

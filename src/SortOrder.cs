@@ -83,8 +83,6 @@ namespace DBRestore
 
         public void Clear()
         {
-            _orderFields = null;
-            _orderMethod = null;
             _orderFields = new List<string>();
             _orderMethod = new List<string>();
         }
